@@ -442,10 +442,11 @@ namespace RalveTor
 				if (Result.BUFFER_TOO_SMALL == ret)
 				{
 					dwMaxCountCriteria = Marshal.ReadInt32(pBflags, 0 * 4);
-					// The retry rebuilds neither the count nor the inline pointer, so it relies on
-					// the driver leaving the count at the required size; ReAllocHGlobal may also
-					// move the block, leaving the stored pointer aimed at the old address.
+					// The retry does not rebuild the count, so it relies on the driver leaving the
+					// count at the required size; ReAllocHGlobal may move the block, so the inline
+					// pointer is written again.
 					pBflags = Marshal.ReAllocHGlobal(pBflags, (IntPtr)(4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria));
+					Marshal.WriteIntPtr(pBflags, 4, (IntPtr)(pBflags.ToInt64() + 4 + IntPtr.Size));
 
 					ret = Native.RFID_18K6CGetSelectCriteria(pHandle, pBflags);
 				}
@@ -573,6 +574,7 @@ namespace RalveTor
 				{
 					dwMaxCountCriteria = Marshal.ReadInt32(pBflags, 0 * 4);
 					pBflags = Marshal.ReAllocHGlobal(pBflags, (IntPtr)(4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria));
+					Marshal.WriteIntPtr(pBflags, 4, (IntPtr)(pBflags.ToInt64() + 4 + IntPtr.Size));
 
 					ret = Native.RFID_18K6CGetPostMatchCriteria(pHandle, pBflags);
 				}
