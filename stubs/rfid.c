@@ -456,15 +456,14 @@ int RFID_AntennaPortGetConfiguration(uint32_t h, uint32_t port, uint32_t *config
 /* Criteria come as a count (on a get, the room the caller gave), then a pointer to the entries. */
 static int setCriteria(struct criteria *c, const uint8_t *buffer, size_t size)
 {
+	uint32_t count;
 	const uint8_t *entries;
-	memcpy(&c->count, buffer, 4);
+	memcpy(&count, buffer, 4);
 	memcpy(&entries, buffer + 4, sizeof entries);
-	if (c->count > CRITERIA)
-	{
-		c->count = 0;
+	if (count > CRITERIA)
 		return INVALID_PARAMETER;
-	}
-	memcpy(c->entries, entries, c->count * size);
+	c->count = count;
+	memcpy(c->entries, entries, count * size);
 	return OK;
 }
 
