@@ -90,6 +90,12 @@ static uint32_t password(const struct tag *t, int word)
 	return (uint32_t)t->bank[RESERVED][word] << 16 | t->bank[RESERVED][word + 1];
 }
 
+/* A tag that answers an inventory: neither killed nor read protected. */
+static int live(const struct tag *t)
+{
+	return !t->killed && !t->hidden;
+}
+
 static int refuse(int err)
 {
 	s.open->regs[MAC_ERROR] = (uint32_t)err;
@@ -166,8 +172,7 @@ static int permalock(struct tag *t, uint32_t set, uint32_t offset, uint32_t coun
 	return OK;
 }
 
-/* Reports the PC and EPC of each tag that is neither killed nor hidden, limit tags at the most
-   where limit is not 0. */
+/* Reports the PC and EPC of each live tag, limit tags at the most where limit is not 0. */
 static int report(uint32_t h, callback cb, uint32_t limit)
 {
 	uint32_t n = 0;
@@ -175,7 +180,7 @@ static int report(uint32_t h, callback cb, uint32_t limit)
 	for (int i = 0; i < TAGS && (!limit || n < limit); ++i)
 	{
 		struct tag *t = &s.tags[i];
-		if (t->killed || t->hidden)
+		if (!live(t))
 			continue;
 		cb(1 + (t->bank[EPC][1] >> 11), &t->bank[EPC][1]);
 		++n;
@@ -631,7 +636,7 @@ int RFID_18K6CTagEASAlarm(uint32_t h, const struct protect *p, uint32_t flags)
 	CHECK(h);
 	for (int i = 0; i < TAGS; ++i)
 	{
-		if (!s.tags[i].killed && !s.tags[i].hidden && s.tags[i].eas)
+		if (live(&s.tags[i]) && s.tags[i].eas)
 			return OK;
 	}
 	return NO_TAG;
