@@ -456,13 +456,10 @@ namespace RalveTor
 				if (Result.OK == ret)
 				{
 					pCriteria.countCriteria = (uint)Marshal.ReadInt32(pBflags, offset);
-					// The array length is dwMaxCountCriteria, the capacity, and can exceed
-					// countCriteria; entries past countCriteria hold whatever the buffer
-					// contained.
-					pCriteria.pCriteria = new SelectCriterion[dwMaxCountCriteria];
+					pCriteria.pCriteria = new SelectCriterion[pCriteria.countCriteria];
 					offset = 4 + IntPtr.Size;
 
-					for (int ctrt_index = 0; ctrt_index < dwMaxCountCriteria; ++ctrt_index)
+					for (int ctrt_index = 0; ctrt_index < pCriteria.countCriteria; ++ctrt_index)
 					{
 						IntPtr	ctrt_ptr = (IntPtr)(pBflags.ToInt64() + offset + sizeCtrt*ctrt_index);
 						pCriteria.pCriteria[ctrt_index] = new SelectCriterion();
@@ -584,10 +581,10 @@ namespace RalveTor
 				if (Result.OK == ret)
 				{
 					pCriteria.countCriteria = (uint)Marshal.ReadInt32(pBflags, offset);
-					pCriteria.pCriteria = new SingulationCriterion[dwMaxCountCriteria];
+					pCriteria.pCriteria = new SingulationCriterion[pCriteria.countCriteria];
 					offset = 4 + IntPtr.Size;
 
-					for (int ctrt_index = 0; ctrt_index < dwMaxCountCriteria; ++ctrt_index)
+					for (int ctrt_index = 0; ctrt_index < pCriteria.countCriteria; ++ctrt_index)
 					{
 						IntPtr	ctrt_ptr = (IntPtr)(pBflags.ToInt64() + offset + sizeCtrt*ctrt_index);
 
@@ -666,7 +663,7 @@ namespace RalveTor
 
 				ret = Native.RFID_18K6CSetSingulationAlgorithmParameters(this.pHandle, algorithm, pParms);
 			}
-			catch
+			catch (System.OutOfMemoryException)
 			{
 				ret = Result.OUT_OF_MEMORY;
 			}
@@ -812,8 +809,12 @@ namespace RalveTor
 			{
 				ret = Result.OUT_OF_MEMORY;
 			}
-			
-			// Unlike the sibling methods, this buffer is never freed here.
+
+			if (IntPtr.Zero != pParms)
+			{
+				Marshal.FreeHGlobal(pParms);
+			}
+
 			return ret;
 		}
 
@@ -1824,15 +1825,13 @@ namespace RalveTor
 				Marshal.WriteInt16(pBuffer, offset, (short)parms.offset);
 				offset += 2;
 
-				// The mask is dereferenced here before the null check below, so a null mask
-				// throws.
-				maskBunffer = Marshal.AllocHGlobal(parms.mask.Length*2);
+				maskBunffer = Marshal.AllocHGlobal((int)parms.count*2);
 				Marshal.WriteIntPtr(pBuffer, offset, maskBunffer);
 				offset += IntPtr.Size;
 
-				// With setPermalock true the mask is sent to the tag; with false the block is left
-				// for the driver to fill and is read back after the call. Either way count must
-				// not exceed mask.Length.
+				// With setPermalock true the mask is sent to the tag, and count must not exceed
+				// mask.Length; with false the block is left for the driver to fill and is read
+				// back after the call.
 				if(null != parms.mask && parms.setPermalock == true)
 					for(int index=0; index<parms.count; index++)
 						Marshal.WriteInt16(maskBunffer, index*2, (short)parms.mask[index]);

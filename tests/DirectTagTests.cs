@@ -62,7 +62,7 @@ namespace RalveTor.Tests
 		public void LockPermalockAndKillTakeEffect()
 		{
 			Linkage link = Reader.Open();
-			TagBlockPermalockParms readMask = new TagBlockPermalockParms { accessPassword = Reader.ACCESS, count = 1, mask = new ushort[1] };
+			TagBlockPermalockParms readMask = new TagBlockPermalockParms { accessPassword = Reader.ACCESS, count = 1 };
 
 			Assert.Equal(Result.OK, link.Tag18K6CRawLock(new TagLockParms { accessPassword = Reader.ACCESS, bank = MemoryBank.USER, locked = true }));
 			Assert.Equal(Result.ACCESS_DENIED, link.Tag18K6CWriteUser(new TagWriteUserParms { accessPassword = Reader.ACCESS, count = 1, pData = new ushort[1] }));
