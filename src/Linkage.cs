@@ -1791,9 +1791,9 @@ namespace RalveTor
 			[In] TagBlockPermalockParms parms)
 		{
 			Result		ret = Result.OK;
-			IntPtr		pBuffer = IntPtr.Zero, currentBuffer = IntPtr.Zero;
+			IntPtr		pBuffer = IntPtr.Zero;
 			int offset = 0;
-			IntPtr maskBunffer = IntPtr.Zero;
+			IntPtr maskBuffer = IntPtr.Zero;
 
 			try
 			{
@@ -1825,8 +1825,8 @@ namespace RalveTor
 				Marshal.WriteInt16(pBuffer, offset, (short)parms.offset);
 				offset += 2;
 
-				maskBunffer = Marshal.AllocHGlobal((int)parms.count*2);
-				Marshal.WriteIntPtr(pBuffer, offset, maskBunffer);
+				maskBuffer = Marshal.AllocHGlobal((int)parms.count*2);
+				Marshal.WriteIntPtr(pBuffer, offset, maskBuffer);
 				offset += IntPtr.Size;
 
 				// With setPermalock true the mask is sent to the tag, and count must not exceed
@@ -1834,7 +1834,7 @@ namespace RalveTor
 				// back after the call.
 				if(null != parms.mask && parms.setPermalock == true)
 					for(int index=0; index<parms.count; index++)
-						Marshal.WriteInt16(maskBunffer, index*2, (short)parms.mask[index]);
+						Marshal.WriteInt16(maskBuffer, index*2, (short)parms.mask[index]);
 
 				ret = Native.RFID_18K6CTagBlockPermalock(this.pHandle, pBuffer);
 
@@ -1842,7 +1842,7 @@ namespace RalveTor
 				{
 					short[] dataArray = new short[parms.count];
 
-					Marshal.Copy(maskBunffer, dataArray, 0, (int)parms.count);
+					Marshal.Copy(maskBuffer, dataArray, 0, (int)parms.count);
 					
 					// The mask is read back as signed shorts; the ushort[] cast compiles and works
 					// at runtime because the CLR allows reinterpreting short[] as ushort[].
@@ -1856,8 +1856,8 @@ namespace RalveTor
 
 			if (IntPtr.Zero != pBuffer)
 			{
-				if(IntPtr.Zero != maskBunffer)
-					Marshal.FreeHGlobal(maskBunffer);
+				if(IntPtr.Zero != maskBuffer)
+					Marshal.FreeHGlobal(maskBuffer);
 
 				Marshal.FreeHGlobal(pBuffer);
 			}
