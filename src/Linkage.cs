@@ -362,7 +362,7 @@ namespace RalveTor
 			[In] uint flags)
 		{
 			Result		ret = Result.OK;
-			IntPtr		pBflags = IntPtr.Zero;
+			IntPtr		pBuffer = IntPtr.Zero;
 
 			// countCriteria may be smaller than the array, never larger; extra array entries are
 			// ignored.
@@ -380,19 +380,19 @@ namespace RalveTor
 				// Layout: a 4-byte count, then a pointer, then countCriteria mask and action pairs
 				// packed back to back. With a 4-byte pointer, 2 criteria and a pair size of 80,
 				// that is 4 + 4 + 160 = 168 bytes.
-				pBflags = Marshal.AllocHGlobal(4 + IntPtr.Size + sizeCtrt*(int)pCriteria.countCriteria);
+				pBuffer = Marshal.AllocHGlobal(4 + IntPtr.Size + sizeCtrt*(int)pCriteria.countCriteria);
 
-				Marshal.WriteInt32(pBflags, 0 * 4, (int)pCriteria.countCriteria);
+				Marshal.WriteInt32(pBuffer, 0 * 4, (int)pCriteria.countCriteria);
 				// The pointer at offset 4 points into the same block, just past itself, so the
 				// driver finds the array inline; that address is only valid until the block is
 				// freed.
-				Marshal.WriteIntPtr(pBflags, 4, (IntPtr)(pBflags.ToInt64() + 4 + IntPtr.Size));
+				Marshal.WriteIntPtr(pBuffer, 4, (IntPtr)(pBuffer.ToInt64() + 4 + IntPtr.Size));
 
 				offset = 4 + IntPtr.Size;
 
 				for (int ctrt_index = 0; ctrt_index < pCriteria.countCriteria; ++ctrt_index)
 				{
-					IntPtr ctrt_ptr = (IntPtr)(pBflags.ToInt64() + offset + sizeCtrt*ctrt_index);
+					IntPtr ctrt_ptr = (IntPtr)(pBuffer.ToInt64() + offset + sizeCtrt*ctrt_index);
 					// fDeleteOld is false because the target memory is freshly allocated and holds
 					// no earlier marshaled structure.
 					Marshal.StructureToPtr(pCriteria.pCriteria[ctrt_index].mask, ctrt_ptr, false);
@@ -401,16 +401,16 @@ namespace RalveTor
 					Marshal.StructureToPtr(pCriteria.pCriteria[ctrt_index].action, (IntPtr)((Int64)ctrt_ptr + sizeMask), false);
 				}
 
-				ret = Native.RFID_18K6CSetSelectCriteria(pHandle, pBflags, flags);
+				ret = Native.RFID_18K6CSetSelectCriteria(pHandle, pBuffer, flags);
 			}
 			catch (System.OutOfMemoryException)
 			{
 				ret = Result.OUT_OF_MEMORY;
 			}
 
-			if (IntPtr.Zero != pBflags)
+			if (IntPtr.Zero != pBuffer)
 			{
-				Marshal.FreeHGlobal(pBflags);
+				Marshal.FreeHGlobal(pBuffer);
 			}
 
 			return ret;
@@ -420,7 +420,7 @@ namespace RalveTor
 			[In, Out] SelectCriteria pCriteria)
 		{
 			Result		ret = Result.OK;
-			IntPtr		pBflags = IntPtr.Zero;
+			IntPtr		pBuffer = IntPtr.Zero;
 			int sizeMask = Marshal.SizeOf(typeof(SelectMask));
 			int sizeActn = Marshal.SizeOf(typeof(SelectAction));
 			int sizeCtrt = sizeMask + sizeActn;
@@ -432,36 +432,36 @@ namespace RalveTor
 
 			try
 			{
-				pBflags = Marshal.AllocHGlobal(4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria);
+				pBuffer = Marshal.AllocHGlobal(4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria);
 
-				Marshal.WriteInt32(pBflags, 0 * 4, dwMaxCountCriteria);
-				Marshal.WriteIntPtr(pBflags, 4, (IntPtr)(pBflags.ToInt64() + 4 + IntPtr.Size));
+				Marshal.WriteInt32(pBuffer, 0 * 4, dwMaxCountCriteria);
+				Marshal.WriteIntPtr(pBuffer, 4, (IntPtr)(pBuffer.ToInt64() + 4 + IntPtr.Size));
 
-				ret = Native.RFID_18K6CGetSelectCriteria(pHandle, pBflags);
+				ret = Native.RFID_18K6CGetSelectCriteria(pHandle, pBuffer);
 
 				if (Result.BUFFER_TOO_SMALL == ret)
 				{
-					dwMaxCountCriteria = Marshal.ReadInt32(pBflags, 0 * 4);
+					dwMaxCountCriteria = Marshal.ReadInt32(pBuffer, 0 * 4);
 					// The retry does not rebuild the count, so it relies on the driver leaving the
 					// count at the required size; ReAllocHGlobal may move the block, so the inline
 					// pointer is written again.
-					pBflags = Marshal.ReAllocHGlobal(pBflags, (IntPtr)(4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria));
-					Marshal.WriteIntPtr(pBflags, 4, (IntPtr)(pBflags.ToInt64() + 4 + IntPtr.Size));
+					pBuffer = Marshal.ReAllocHGlobal(pBuffer, (IntPtr)(4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria));
+					Marshal.WriteIntPtr(pBuffer, 4, (IntPtr)(pBuffer.ToInt64() + 4 + IntPtr.Size));
 
-					ret = Native.RFID_18K6CGetSelectCriteria(pHandle, pBflags);
+					ret = Native.RFID_18K6CGetSelectCriteria(pHandle, pBuffer);
 				}
 
 				int offset = 0;
 
 				if (Result.OK == ret)
 				{
-					pCriteria.countCriteria = (uint)Marshal.ReadInt32(pBflags, offset);
+					pCriteria.countCriteria = (uint)Marshal.ReadInt32(pBuffer, offset);
 					pCriteria.pCriteria = new SelectCriterion[pCriteria.countCriteria];
 					offset = 4 + IntPtr.Size;
 
 					for (int ctrt_index = 0; ctrt_index < pCriteria.countCriteria; ++ctrt_index)
 					{
-						IntPtr	ctrt_ptr = (IntPtr)(pBflags.ToInt64() + offset + sizeCtrt*ctrt_index);
+						IntPtr	ctrt_ptr = (IntPtr)(pBuffer.ToInt64() + offset + sizeCtrt*ctrt_index);
 						pCriteria.pCriteria[ctrt_index] = new SelectCriterion();
 						try
 						{
@@ -492,9 +492,9 @@ namespace RalveTor
 				ret = Result.OUT_OF_MEMORY;
 			}
 
-			if (IntPtr.Zero != pBflags)
+			if (IntPtr.Zero != pBuffer)
 			{
-				Marshal.FreeHGlobal(pBflags);
+				Marshal.FreeHGlobal(pBuffer);
 			}
 
 			return ret;
@@ -505,7 +505,7 @@ namespace RalveTor
 			[In] uint flags)
 		{
 			Result		ret = Result.OK;
-			IntPtr		pBflags = IntPtr.Zero;
+			IntPtr		pBuffer = IntPtr.Zero;
 
 			if (pCriteria.countCriteria > pCriteria.pCriteria.Length)
 			{
@@ -518,30 +518,30 @@ namespace RalveTor
 				int sizeMask = Marshal.SizeOf(typeof(SingulationMask));
 				// Each post-match entry is a 4-byte match flag followed by the mask.
 				int sizeCtrt = 4 + sizeMask;
-				pBflags = Marshal.AllocHGlobal(4 + IntPtr.Size + sizeCtrt*(int)pCriteria.countCriteria);
+				pBuffer = Marshal.AllocHGlobal(4 + IntPtr.Size + sizeCtrt*(int)pCriteria.countCriteria);
 
-				Marshal.WriteInt32(pBflags, 0 * 4, (int)pCriteria.countCriteria);
-				Marshal.WriteIntPtr(pBflags, 4, (IntPtr)(pBflags.ToInt64() + 4 + IntPtr.Size));
+				Marshal.WriteInt32(pBuffer, 0 * 4, (int)pCriteria.countCriteria);
+				Marshal.WriteIntPtr(pBuffer, 4, (IntPtr)(pBuffer.ToInt64() + 4 + IntPtr.Size));
 
 				offset = 4 + IntPtr.Size;
 
 				for (int ctrt_index = 0; ctrt_index < pCriteria.countCriteria; ++ctrt_index)
 				{
-					IntPtr ctrt_ptr = (IntPtr)(pBflags.ToInt64() + offset + sizeCtrt*ctrt_index);
+					IntPtr ctrt_ptr = (IntPtr)(pBuffer.ToInt64() + offset + sizeCtrt*ctrt_index);
 					Marshal.WriteInt32(ctrt_ptr, (int)pCriteria.pCriteria[ctrt_index].match);
 					Marshal.StructureToPtr(pCriteria.pCriteria[ctrt_index].mask, (IntPtr)(ctrt_ptr.ToInt64() + 4), false);
 				}
 
-				ret = Native.RFID_18K6CSetPostMatchCriteria(pHandle, pBflags, flags);
+				ret = Native.RFID_18K6CSetPostMatchCriteria(pHandle, pBuffer, flags);
 			}
 			catch (System.OutOfMemoryException)
 			{
 				ret = Result.OUT_OF_MEMORY;
 			}
 
-			if (IntPtr.Zero != pBflags)
+			if (IntPtr.Zero != pBuffer)
 			{
-				Marshal.FreeHGlobal(pBflags);
+				Marshal.FreeHGlobal(pBuffer);
 			}
 
 			return ret;
@@ -551,7 +551,7 @@ namespace RalveTor
 			[In, Out] SingulationCriteria pCriteria)
 		{
 			Result		ret = Result.OK;
-			IntPtr		pBflags = IntPtr.Zero;
+			IntPtr		pBuffer = IntPtr.Zero;
 			// The size here is fixed: 4 for the match flag plus 70 for the mask, rather than taken
 			// from Marshal.SizeOf as in the setter, so it must stay in step with SingulationMask.
 			int sizeCtrt = 4 + 70; // 4 for pCriteria->pCriteria[ctrt_index].match and 70 for pCriteria->pCriteria[ctrt_index].mask
@@ -560,33 +560,33 @@ namespace RalveTor
 			
 			try
 			{
-				pBflags = Marshal.AllocHGlobal(4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria);
+				pBuffer = Marshal.AllocHGlobal(4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria);
 
-				Marshal.WriteInt32(pBflags, 0 * 4, dwMaxCountCriteria);
-				Marshal.WriteIntPtr(pBflags, 4, (IntPtr)(pBflags.ToInt64() + 4 + IntPtr.Size));
+				Marshal.WriteInt32(pBuffer, 0 * 4, dwMaxCountCriteria);
+				Marshal.WriteIntPtr(pBuffer, 4, (IntPtr)(pBuffer.ToInt64() + 4 + IntPtr.Size));
 
-				ret = Native.RFID_18K6CGetPostMatchCriteria(pHandle, pBflags);
+				ret = Native.RFID_18K6CGetPostMatchCriteria(pHandle, pBuffer);
 
 				if (Result.BUFFER_TOO_SMALL == ret)
 				{
-					dwMaxCountCriteria = Marshal.ReadInt32(pBflags, 0 * 4);
-					pBflags = Marshal.ReAllocHGlobal(pBflags, (IntPtr)(4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria));
-					Marshal.WriteIntPtr(pBflags, 4, (IntPtr)(pBflags.ToInt64() + 4 + IntPtr.Size));
+					dwMaxCountCriteria = Marshal.ReadInt32(pBuffer, 0 * 4);
+					pBuffer = Marshal.ReAllocHGlobal(pBuffer, (IntPtr)(4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria));
+					Marshal.WriteIntPtr(pBuffer, 4, (IntPtr)(pBuffer.ToInt64() + 4 + IntPtr.Size));
 
-					ret = Native.RFID_18K6CGetPostMatchCriteria(pHandle, pBflags);
+					ret = Native.RFID_18K6CGetPostMatchCriteria(pHandle, pBuffer);
 				}
 
 				int offset = 0;
 
 				if (Result.OK == ret)
 				{
-					pCriteria.countCriteria = (uint)Marshal.ReadInt32(pBflags, offset);
+					pCriteria.countCriteria = (uint)Marshal.ReadInt32(pBuffer, offset);
 					pCriteria.pCriteria = new SingulationCriterion[pCriteria.countCriteria];
 					offset = 4 + IntPtr.Size;
 
 					for (int ctrt_index = 0; ctrt_index < pCriteria.countCriteria; ++ctrt_index)
 					{
-						IntPtr	ctrt_ptr = (IntPtr)(pBflags.ToInt64() + offset + sizeCtrt*ctrt_index);
+						IntPtr	ctrt_ptr = (IntPtr)(pBuffer.ToInt64() + offset + sizeCtrt*ctrt_index);
 
 						pCriteria.pCriteria[ctrt_index] = new SingulationCriterion();
 						
@@ -604,9 +604,9 @@ namespace RalveTor
 				ret = Result.OUT_OF_MEMORY;
 			}
 
-			if (IntPtr.Zero != pBflags)
+			if (IntPtr.Zero != pBuffer)
 			{
-				Marshal.FreeHGlobal(pBflags);
+				Marshal.FreeHGlobal(pBuffer);
 			}
 
 			return ret;
