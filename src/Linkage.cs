@@ -80,7 +80,7 @@ namespace RalveTor
 					dwBufferSize *= 2;
 					// ReAllocHGlobal may move the block, so pBuffer is reassigned before the next
 					// pass writes the header again.
-					pBuffer = Marshal.ReAllocHGlobal(pBuffer, (IntPtr)dwBufferSize);
+					pBuffer = Marshal.ReAllocHGlobal(pBuffer, dwBufferSize);
 				}
 
 				if (Result.OK == ret)
@@ -445,7 +445,7 @@ namespace RalveTor
 					// The retry does not rebuild the count, so it relies on the driver leaving the
 					// count at the required size; ReAllocHGlobal may move the block, so the inline
 					// pointer is written again.
-					pBuffer = Marshal.ReAllocHGlobal(pBuffer, (IntPtr)(4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria));
+					pBuffer = Marshal.ReAllocHGlobal(pBuffer, 4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria);
 					Marshal.WriteIntPtr(pBuffer, 4, (IntPtr)(pBuffer.ToInt64() + 4 + IntPtr.Size));
 
 					ret = Native.RFID_18K6CGetSelectCriteria(pHandle, pBuffer);
@@ -570,7 +570,7 @@ namespace RalveTor
 				if (Result.BUFFER_TOO_SMALL == ret)
 				{
 					dwMaxCountCriteria = Marshal.ReadInt32(pBuffer, 0 * 4);
-					pBuffer = Marshal.ReAllocHGlobal(pBuffer, (IntPtr)(4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria));
+					pBuffer = Marshal.ReAllocHGlobal(pBuffer, 4 + IntPtr.Size + sizeCtrt*dwMaxCountCriteria);
 					Marshal.WriteIntPtr(pBuffer, 4, (IntPtr)(pBuffer.ToInt64() + 4 + IntPtr.Size));
 
 					ret = Native.RFID_18K6CGetPostMatchCriteria(pHandle, pBuffer);
@@ -774,7 +774,7 @@ namespace RalveTor
 
 			// A fresh object of the matching type is created so that the parameter read has the
 			// right layout; an unrecognized algorithm yields DRIVER_MISMATCH.
-			switch ((SingulationAlgorithm)algorithm)
+			switch (algorithm)
 			{
 				case SingulationAlgorithm.FIXEDQ:
 					parms.singulationParms = new FixedQParms();
@@ -1498,7 +1498,7 @@ namespace RalveTor
 
 				// The user data goes in a separate block of 2 bytes per word, linked from the
 				// header by a pointer at offset 16.
-				pUserDataBuffer = Marshal.AllocHGlobal((int)parms.pData.Length*2);
+				pUserDataBuffer = Marshal.AllocHGlobal(parms.pData.Length*2);
 				Marshal.WriteIntPtr(pBuffer, offset, pUserDataBuffer);
 				offset += IntPtr.Size;
 
@@ -1735,7 +1735,7 @@ namespace RalveTor
 				{
 					short[] dataArray = new short[parms.count];
 
-					Marshal.Copy(userDataBuffer, dataArray, 0, (int)parms.count);
+					Marshal.Copy(userDataBuffer, dataArray, 0, parms.count);
 
 					parms.pData = new S_DATA(dataArray);
 				}
@@ -1825,7 +1825,7 @@ namespace RalveTor
 				Marshal.WriteInt16(pBuffer, offset, (short)parms.offset);
 				offset += 2;
 
-				maskBuffer = Marshal.AllocHGlobal((int)parms.count*2);
+				maskBuffer = Marshal.AllocHGlobal(parms.count*2);
 				Marshal.WriteIntPtr(pBuffer, offset, maskBuffer);
 				offset += IntPtr.Size;
 
@@ -1842,7 +1842,7 @@ namespace RalveTor
 				{
 					short[] dataArray = new short[parms.count];
 
-					Marshal.Copy(maskBuffer, dataArray, 0, (int)parms.count);
+					Marshal.Copy(maskBuffer, dataArray, 0, parms.count);
 					
 					// The mask is read back as signed shorts; the ushort[] cast compiles and works
 					// at runtime because the CLR allows reinterpreting short[] as ushort[].
