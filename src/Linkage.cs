@@ -290,8 +290,7 @@ namespace RalveTor
 					}
 					else
 					{
-						ProfileConfig	settings = new ProfileConfig();
-						profileInfo.profileConfig = settings;
+						profileInfo.profileConfig = new ProfileConfig();
 					}
 				}
 			}
